@@ -172,6 +172,7 @@ public class ControlScript : MonoBehaviour {
 			ratio =GM.SpiritValue / level2ExplosionCost;
 		}
 		if (ratio > 1) ratio = 1;
+		sacrificeBar.fillAmount = ratio;
 
 		if (level == 0) {
 			Info.text = "Cost:" + level0ExplosionCost + "\n" + "Spirit: " + Mathf.FloorToInt(GM.SpiritValue) + "\n" + "Regen: " + Mathf.RoundToInt (GM.spiritRegenSpeed) + "/s";
@@ -200,9 +201,9 @@ public class ControlScript : MonoBehaviour {
 				volcano.position = originalVolcanoLocation + Vector3.up*(-lt*1f);
 				mainCam.transform.position = camPosAtStartOfLaunch + Random.insideUnitSphere * lt / 3;
 			}else{
-				// blastT only reaches 0.5 before the timer runs out, so the rebound never
-				// finishes; the fire branch resets scale and position.
-				float blastT = (lt - 0.9f) / (0.2f);
+				// blastT runs from 0 to 1, so the rebound ends at the rest pose that the fire
+				// branch sets.
+				float blastT = (lt - 0.9f) / (0.1f);
 				volcano.localScale = new Vector3(0.98f - 0.18f*blastT,1,0.41f + blastT*0.09f);
 				volcano.position = originalVolcanoLocation + Vector3.up*(-0.9f*(1-blastT));
 				mainCam.transform.position = camPosAtStartOfLaunch + (1-blastT)*Random.insideUnitSphere*0.2f;
@@ -307,9 +308,7 @@ public class ControlScript : MonoBehaviour {
 					if (virginCount == 1){
 						BS2.roll = true;
 					}
-					// Unlike its mirrored twin, this one uses the full launchPower for its
-					// clusters.
-					BS2.clusterVelocity = launchPower;
+					BS2.clusterVelocity = launchPower/3;
 				}
 			}
 			// The slots empty after each launch, and a zeroed camera position tells Launch to

@@ -45,6 +45,7 @@ public class EnvironmentAnimator : MonoBehaviour {
 			Vector2 locationWiggle = Random.insideUnitCircle;
 			Vector3 launchLoc = new Vector3 (cloudSpawnPoints[choice].position.x + locationWiggle.x, cloudSpawnPoints[choice].position.y +locationWiggle.y, cloudSpawnPoints[choice].position.z);
 			Instantiate (clouds[choice], launchLoc, Quaternion.identity);
+			PreviousChoice = choice;
 		}
 	}
 }

@@ -45,8 +45,7 @@ public class GameManager : MonoBehaviour {
 		// on red.
 		BackgroundMaterial.color = new Color (1, basicParchmentColor.g* ((level2DeathGoal - deathProgress)/level2DeathGoal) , basicParchmentColor.b* ((level2DeathGoal - deathProgress)/level2DeathGoal));
 		for (int i = 0; i < cloudMats.Length; i ++){
-			// The red channel here is not divided by the goal.
-			cloudMats[i].color = new Color (basicParchmentColor.r * (level2DeathGoal - deathProgress),
+			cloudMats[i].color = new Color (basicParchmentColor.r * (level2DeathGoal - deathProgress) / level2DeathGoal,
 			                                basicParchmentColor.g * 1.5f * (level2DeathGoal - deathProgress) / level2DeathGoal,
 			                                basicParchmentColor.b * 1.5f * (level2DeathGoal - deathProgress) / level2DeathGoal);
 		}
