@@ -57,7 +57,7 @@ public class Scene
         }
 
         // The boulder and the effects it and the lightning leave.
-        GameObject boulder = Make(0, 0, null);
+        GameObject boulder = Make(0, 0, null, "Boulder");
         boulder.isPrefab = true;
         BoulderScript boulderScript = boulder.AddComponent<BoulderScript>();
         boulderScript.myRBody = boulder.AddComponent<Rigidbody2D>();
@@ -167,7 +167,7 @@ public class Scene
 
     private static GameObject Cloud(Material material)
     {
-        GameObject cloud = Make(0, 0, null);
+        GameObject cloud = Make(0, 0, null, "Cloud");
         cloud.isPrefab = true;
         cloud.AddComponent<MeshRenderer>().material = material;
         cloud.AddComponent<Rigidbody2D>().gravityScale = 0;
