@@ -17,15 +17,16 @@ while ((line = Console.ReadLine()) != null)
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     string command = words.FirstOrDefault() ?? "";
     string argument = words.Length == 2 ? words[1] : null;
+    string alone = words.Length == 1 ? command : null;
     int frames = 1;
-    if (words.Length == 1 && command == "start") cs.startGame();
-    else if (words.Length == 1 && command == "next") cs.Pelle.next();
-    else if (words.Length == 1 && command == "flower") cs.AddFlower();
-    else if (words.Length == 1 && command == "goat") cs.AddGoat();
-    else if (words.Length == 1 && command == "virgin") cs.AddVirgin();
-    else if (words.Length == 1 && command == "gold") cs.AddGold();
-    else if (words.Length == 1 && command == "launch") cs.Launch();
-    else if (words.Length == 1 && command == "godmode") Input.PressButton("GodMode");
+    if (alone == "start") cs.startGame();
+    else if (alone == "next") cs.Pelle.next();
+    else if (alone == "flower") cs.AddFlower();
+    else if (alone == "goat") cs.AddGoat();
+    else if (alone == "virgin") cs.AddVirgin();
+    else if (alone == "gold") cs.AddGold();
+    else if (alone == "launch") cs.Launch();
+    else if (alone == "godmode") Input.PressButton("GodMode");
     else if (command == "clear" && int.TryParse(argument, out int slot) && slot >= 1 && slot <= 8) clearSlot[slot - 1]();
     else if (command == "wait" && float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) && seconds >= 0 && seconds <= 3600) frames = (int)Math.Round(seconds / Frame);
     else

@@ -14,7 +14,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<string> pressed = new HashSet<string>();
+        internal static readonly HashSet<string> pressed = new HashSet<string>();
         internal static readonly HashSet<string> down = new HashSet<string>();
 
         /// <summary>True for the one frame after the host pressed that button.</summary>
@@ -59,8 +59,8 @@ namespace UnityEngine
         {
             GameObject.scene.Clear();
             destroyed.Clear();
-            Input.NextFrame();
-            Input.NextFrame();
+            Input.pressed.Clear();
+            Input.down.Clear();
             Screen.SetResolution(1024, 768, false);
         }
 
