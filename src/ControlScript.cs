@@ -223,9 +223,9 @@ public class ControlScript : MonoBehaviour {
 			int lightningCount = 0;
 			randomAngleness = startingRandomAngleness;
 			BoulderNum = (level + 1) * startingBoulderNum;
-			// ingredients is read up to IngredientFullNum; Launch only starts when that many are
-			// present.
-			for (int i = 0; i < IngredientFullNum; i ++){
+			// ingredients is read as far as it goes: a slot cleared or a level gained during the
+			// charge leaves fewer than IngredientFullNum.
+			for (int i = 0; i < ingredients.Count; i ++){
 				if (ingredients[i] == 1){
 					launchAngle += FlowerHeightMultiplier;
 					launchWidth += FlowerWidthMultiplier;

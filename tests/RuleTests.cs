@@ -26,7 +26,8 @@ public class ControlScriptRules
     [Fact]
     public void ClearingSlotNShiftsTheLaterOnesAndNeedsNSlotsFilled()
     {
-        ControlScript cs = Play.Playing().Control;
+        Scene scene = Play.Playing();
+        ControlScript cs = scene.Control;
         Action[] clear = { cs.clearItem1, cs.clearItem2, cs.clearItem3, cs.clearItem4, cs.clearItem5, cs.clearItem6, cs.clearItem7, cs.clearItem8 };
         for (int n = 1; n <= 8; n++)
         {
@@ -39,6 +40,13 @@ public class ControlScriptRules
             clear[n - 1]();
             Assert.Equal(n - 1, cs.ingredients.Count);
         }
+        // A slot cleared during the charge: the launch fires what is left and ends.
+        cs.ingredients = new List<int> { 1, 2, 1, 2 };
+        scene.Manager.SpiritValue = 10;
+        cs.Launch();
+        cs.clearItem2();
+        Assert.Equal(6, Play.Fire().Length);
+        Assert.Empty(cs.ingredients);
     }
 
     [Fact]
