@@ -20,6 +20,7 @@ public class BoulderScript : MonoBehaviour {
 	public int numberOfClusters;
 	public AudioSource myAudio;
 	private float timeStoodStill;
+	private bool burst;
 	public float Damage = 1;
 
 	private GameManager GM;
@@ -65,8 +66,10 @@ public class BoulderScript : MonoBehaviour {
 		myAudio.time = 0;
 		myAudio.Play ();
 		smoke.transform.SetParent (null);
-		// Rolling boulders survive collisions; only non-rolling ones burst.
-		if (!roll) {
+		// Rolling boulders survive collisions; only non-rolling ones burst, and only once, as
+		// Destroy waits for the end of the frame while more contacts of the same step come in.
+		if (!roll && !burst) {
+			burst = true;
 			if (clusters > 0) {
 				for (int i = 0; i < numberOfClusters; i ++){
 					GameObject clusterBoulder = Instantiate (boulderPrefabRef, positionLastFrame, Quaternion.identity) as GameObject;

@@ -116,6 +116,8 @@ public class BoulderRules
         boulder.clusters = 1;
         boulder.numberOfClusters = 3;
         boulder.clusterVelocity = 5;
+        // A second box at the ground's top: both are hit in the same step, and it bursts once.
+        new GameObject().AddComponent<BoxCollider2D>().size = new Vector2(100, 0.2f);
         Play.Frames(1);
         BoulderScript[] children = Play.Boulders();
         Assert.Equal(3, children.Length);

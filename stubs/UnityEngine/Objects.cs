@@ -58,6 +58,8 @@ namespace UnityEngine
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    // Unity does not serialize a script's private fields, so the copy's start fresh.
+                    if (!field.IsPublic && type.Assembly != typeof(Object).Assembly) continue;
                     object value = field.GetValue(from);
                     field.SetValue(to, value != null && copies.TryGetValue(value, out object copy) ? copy : value);
                 }
