@@ -61,11 +61,12 @@ public class BoulderScript : MonoBehaviour {
 
 
 	void OnCollisionEnter2D(Collision2D collision){
-		// Detached so the impact sound and smoke keep going after this object is destroyed.
-		myAudio.transform.SetParent (null);
+		// A boulder that bursts detaches the impact sound and smoke so they keep going after it is
+		// destroyed; a rolling one keeps them.
+		if (!roll) myAudio.transform.SetParent (null);
 		myAudio.time = 0;
 		myAudio.Play ();
-		smoke.transform.SetParent (null);
+		if (!roll) smoke.transform.SetParent (null);
 		// Rolling boulders survive collisions; only non-rolling ones burst, and only once, as
 		// Destroy waits for the end of the frame while more contacts of the same step come in.
 		if (!roll && !burst) {

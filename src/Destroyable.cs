@@ -27,7 +27,7 @@ public class Destroyable : MonoBehaviour {
         GameObject GC =  GameObject.FindWithTag ("GameController");
         GM = GC.GetComponent <GameManager>();
         myMeshR = GetComponent<MeshRenderer> ();
-        myMeshR.materials[0] = Alive;
+        myMeshR.material = Alive;
         HP = maxHP;
     }
     
