@@ -58,7 +58,7 @@ namespace UnityEngine
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    // Unity does not serialize a script's private fields, so the copy's start fresh.
+                    // Unity does not serialize a script's private fields, so in the copy they start fresh.
                     if (!field.IsPublic && type.Assembly != typeof(Object).Assembly) continue;
                     object value = field.GetValue(from);
                     field.SetValue(to, value != null && copies.TryGetValue(value, out object copy) ? copy : value);
