@@ -9,8 +9,8 @@ public class ApplyMaterialToAllChildren : MonoBehaviour {
 	public Material materialToApply;
 	// Use this for initialization
 	void Start () {
-		MeshRenderer[] A = transform.GetComponentsInChildren<MeshRenderer>();
-		foreach(MeshRenderer rend in A){
+		MeshRenderer[] renderers = transform.GetComponentsInChildren<MeshRenderer>();
+		foreach(MeshRenderer rend in renderers){
 			rend.material = materialToApply;
 		}
 	}

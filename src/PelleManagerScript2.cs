@@ -44,9 +44,9 @@ public class PelleManagerScript2 : MonoBehaviour
         {
             // The bob is a sine of elapsed time divided by 6, so it stays within ±0.17 units above
             // and below talkingPosition.
-            Vector3 pelleHighZBarely = Vector3.up * Mathf.Sin(timePassed) / 6;
+            Vector3 bobOffset = Vector3.up * Mathf.Sin(timePassed) / 6;
             // The step is a fixed 0.6 units per frame, so glide speed depends on frame rate.
-            Pelle.transform.position = Vector3.MoveTowards(Pelle.transform.position, talkingPosition.position + pelleHighZBarely, 0.6f);
+            Pelle.transform.position = Vector3.MoveTowards(Pelle.transform.position, talkingPosition.position + bobOffset, 0.6f);
 
             if (wordsVisible < currentWords.Length)
             {
