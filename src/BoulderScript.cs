@@ -106,7 +106,7 @@ public class BoulderScript : MonoBehaviour {
 			Destroyable DB = col.gameObject.GetComponent<Destroyable>();
 			if (DB != null){
 				// Damage grows with speed: Damage 1 at speed 12 gives ceil(1 + 2) = 3.
-				DB.takeDamage((Mathf.CeilToInt (Damage + (myRBody.velocity.magnitude * Damage / 6))));
+				DB.takeDamage(Mathf.CeilToInt (Damage + (myRBody.velocity.magnitude * Damage / 6)));
 			}
 		}
 	}

@@ -64,9 +64,9 @@ public class Destroyable : MonoBehaviour {
             // and never less than 1 per hit. Population 100, maxHP 10, damage 3 gives ceil(50*0.3)
             // = 15.
             if (HP >= 0) {
-                deathsAdjustment = Mathf.CeilToInt(population / 2f * ((float) Damage / (float) maxHP));
+                deathsAdjustment = Mathf.CeilToInt(population / 2f * ((float) Damage / maxHP));
             } else {
-                deathsAdjustment = Mathf.CeilToInt(population / 2f * ((float) previousHP / (float) maxHP));
+                deathsAdjustment = Mathf.CeilToInt(population / 2f * ((float) previousHP / maxHP));
             }
             if (deathsAdjustment < 1) {
                 deathsAdjustment = 1;

@@ -15,8 +15,7 @@ public class DriftAcrossScreen : MonoBehaviour {
     
     // Update is called once per frame
     void Update () {
-        Vector3 pos = transform.position;
-        if (pos.x < -30 || transform.position.x > 30)
+        if (transform.position.x < -30 || transform.position.x > 30)
         {
             Destroy(gameObject);
         }

@@ -30,7 +30,7 @@ public class EnvironmentAnimator : MonoBehaviour {
 		for (int i = 0; i < waveParts.Length; i ++){
 			// Each wave is offset by 0.2 seconds in phase; amplitude 0.4/π.
 			float trueTime = waveAnimTimePassed + (0.2f * i);
-			waveParts[i].position = originalPositionsOfWaves[i] + Vector3.up * Mathf.Sin(trueTime) / (Mathf.PI) * 0.4f;
+			waveParts[i].position = originalPositionsOfWaves[i] + Vector3.up * Mathf.Sin(trueTime) / Mathf.PI * 0.4f;
 		}
 		cloudTimePassed += Time.deltaTime;
 		if (cloudTimePassed > TimeBetweenCloudSpawns){

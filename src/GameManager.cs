@@ -39,7 +39,7 @@ public class GameManager : MonoBehaviour {
 		if (deathProgress < numberDead) {
 			// The displayed death count catches up gradually, faster at higher levels (rate 1, 4,
 			// 7 per second).
-			deathProgress += (Time.deltaTime *((CS.level*3)+(1))); 
+			deathProgress += Time.deltaTime * (CS.level*3 + 1);
 		}
 		// The green and blue fall to zero as deathProgress reaches level2DeathGoal; the game stays
 		// on red.
