@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job, as DESIGN.md lists them.</summary>
-public class JobTests
+/// <summary>One test for each thing the player and the game do.</summary>
+public class GameTests
 {
     [Fact]
     public void StartButtonHidesTheTitleAndPelleTypesSpeech0()
