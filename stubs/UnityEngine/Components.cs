@@ -36,9 +36,6 @@ namespace UnityEngine
     public class MeshRenderer : Component
     {
         public Material material;
-
-        /// <summary>A copy, as in Unity: writing into it changes nothing.</summary>
-        public Material[] materials => new[] { material };
     }
 
     public class SpriteRenderer : Component
